@@ -48,6 +48,7 @@ namespace ASEK_2_Desktop
         private System.Windows.Forms.TextBox t_Icc;
         private System.Windows.Forms.Label label10;
         private System.Windows.Forms.Button button1;
+        private System.Windows.Forms.Button b_Lock;
         /// <summary>
         /// Required designer variable.
         /// </summary>
@@ -129,6 +130,7 @@ namespace ASEK_2_Desktop
             this.b_New = new System.Windows.Forms.Button();
             this.b_High = new System.Windows.Forms.Button();
             this.button1 = new System.Windows.Forms.Button();
+            this.b_Lock = new System.Windows.Forms.Button();
             this.groupBox1.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.n_Code)).BeginInit();
             this.groupBox2.SuspendLayout();
@@ -409,7 +411,7 @@ namespace ASEK_2_Desktop
             this.g_Network.Controls.Add(this.label9);
             this.g_Network.Controls.Add(this.IPText);
             this.g_Network.Controls.Add(this.t_Firware);
-            this.g_Network.Location = new System.Drawing.Point(8, 256);
+            this.g_Network.Location = new System.Drawing.Point(8, 288);
             this.g_Network.Name = "g_Network";
             this.g_Network.Size = new System.Drawing.Size(184, 72);
             this.g_Network.TabIndex = 26;
@@ -524,10 +526,21 @@ namespace ASEK_2_Desktop
             this.button1.Text = "Dec";
             this.button1.Click += new System.EventHandler(this.button1_Click_1);
             // 
+            // b_Lock
+            // 
+            this.b_Lock.Location = new System.Drawing.Point(8, 256);
+            this.b_Lock.Name = "b_Lock";
+            this.b_Lock.Size = new System.Drawing.Size(88, 24);
+            this.b_Lock.TabIndex = 37;
+            this.b_Lock.TabStop = false;
+            this.b_Lock.Text = "Lock";
+            this.b_Lock.Click += new System.EventHandler(this.b_Lock_Click);
+            // 
             // Form1
             // 
             this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
-            this.ClientSize = new System.Drawing.Size(312, 334);
+            this.ClientSize = new System.Drawing.Size(312, 366);
+            this.Controls.Add(this.b_Lock);
             this.Controls.Add(this.button1);
             this.Controls.Add(this.b_High);
             this.Controls.Add(this.b_New);
@@ -598,7 +611,7 @@ namespace ASEK_2_Desktop
                 try
                 {
                     // Start of Socket comm
-                    Socket socket1 = new Socket(AddressFamily.Unspecified, SocketType.Stream, ProtocolType.Tcp);
+                    Socket socket1 = new Socket(endPt.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
                     socket1.Connect(endPt);
                     socket1.Send(sendData, sendData.Length, SocketFlags.None);
 
@@ -973,7 +986,7 @@ namespace ASEK_2_Desktop
             s_Reg.Maximum = 29;
             s_Reg.Refresh();
             s_Reg_ValueChanged(this, e);
-            n_Code.Value = 0;
+            n_Code.Value = n_Code.Minimum;
             n_Code.Refresh();
 
         }
@@ -1135,7 +1148,7 @@ namespace ASEK_2_Desktop
                     regValList.SetValue(0, ctr_Dev, ctr_Reg, 3); // Cur Value
                 }
             }
-            n_Code.Value = 0;
+            n_Code.Value = n_Code.Minimum;
             socketComm("WV0E");
             socketComm("WV1E");
 

@@ -324,7 +324,7 @@ namespace ASEK_02_136X_Programming
             this.b_Read.Size = new System.Drawing.Size(72, 24);
             this.b_Read.TabIndex = 52;
             this.b_Read.Text = "Read";
-            this.b_Read.Click += new System.EventHandler(this.b_Read_Click_1);
+            this.b_Read.Click += new System.EventHandler(this.b_Read_Click);
             // 
             // Form1
             // 
@@ -400,7 +400,7 @@ namespace ASEK_02_136X_Programming
                 {
                 // A new connection is opened and closed for every command, so each send is a
                 // separate exchange.
-                System.Net.Sockets.Socket sock = new System.Net.Sockets.Socket(AddressFamily.Unspecified,
+                System.Net.Sockets.Socket sock = new System.Net.Sockets.Socket(remote_end.AddressFamily,
                    SocketType.Stream, ProtocolType.Tcp);
                 sock.Connect(remote_end);
                 sock.Send(sendData, sendData.Length, SocketFlags.None);
@@ -575,7 +575,7 @@ namespace ASEK_02_136X_Programming
         {
             // Choosing a coarse offset clears the fine offset, since the write and blow routines
             // build different words for each.
-            if (n_QvoF.Value > 0)
+            if (n_QvoF.Value > 0 && n_QvoC.Value > 0)
                 n_QvoF.Value = 0;
             this.Refresh();
         }
@@ -583,7 +583,7 @@ namespace ASEK_02_136X_Programming
         private void n_QvoF_ValueChanged(object sender, System.EventArgs e)
         {
             // Choosing a fine offset clears the coarse offset.
-            if (n_QvoC.Value > 0)
+            if (n_QvoC.Value > 0 && n_QvoF.Value > 0)
                 n_QvoC.Value = 0;
             this.Refresh();
         }
