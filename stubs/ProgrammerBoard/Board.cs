@@ -42,11 +42,6 @@ namespace ProgrammerBoard
             new Thread(Serve) { IsBackground = true }.Start();
         }
 
-        public void Stop()
-        {
-            listener.Stop();
-        }
-
         private void Serve()
         {
             while (true)
