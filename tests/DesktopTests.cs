@@ -122,6 +122,11 @@ namespace Tests
             Assert.Equal("245", Find("t_Icc").Text);
             Assert.Equal("None", Find("t_Vout").Text);
             Assert.Equal("4.9000", Find("t_Vcc").Text);
+
+            Find("IPText").Text = "127.0.0.2";
+            Click("b_Read");
+            Assert.Equal(new[] { "Notice!", "Network Error" }, Dialogs);
+            Assert.Equal("", Find("t_Vout").Text);
         }
 
         [Fact]

@@ -107,6 +107,7 @@ namespace Tests
         /// <summary>
         /// With nothing listening at the address, one "Socket Error" dialog, and later commands
         /// send nothing until About is pressed or the address is edited; b_High then goes through.
+        /// A half-typed address is a socket error too.
         /// </summary>
         protected void CheckSocketErrorPath(params string[] highPulse)
         {
@@ -120,6 +121,9 @@ namespace Tests
             Find("IPText").Text = "127.0.0.1";
             Click("b_High");
             Assert.Equal(highPulse, Sent());
+            Find("IPText").Text = "127.0.0.";
+            Click("b_High");
+            Assert.Equal(new[] { "Network Error", "About", "Network Error", "Network Error" }, Dialogs);
         }
 
         public virtual void Dispose()

@@ -598,20 +598,21 @@ namespace ASEK_2_Desktop
             string AckString = "";
             sndString.PadRight(256, ' ');
             Byte[] sendData = System.Text.Encoding.ASCII.GetBytes(sndString);
-            // Parsing happens before the try, so an address that is not a valid IP does not set
-            // socketError here.
-            IPAddress ipAddr = IPAddress.Parse(IPText.Text);
-            IPEndPoint endPt = new IPEndPoint(ipAddr, port);
 
             // This is set even when the command is skipped. Form1_Closing uses it to decide
             // whether to send its last command.
             dataWritten = true;
             if (!socketError)
             {
+                Socket socket1 = null;
                 try
                 {
+                    // Parsing happens inside the try, so an address that is not a valid IP sets
+                    // socketError like a failed connection.
+                    IPAddress ipAddr = IPAddress.Parse(IPText.Text);
+                    IPEndPoint endPt = new IPEndPoint(ipAddr, port);
                     // Start of Socket comm
-                    Socket socket1 = new Socket(endPt.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
+                    socket1 = new Socket(endPt.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
                     socket1.Connect(endPt);
                     socket1.Send(sendData, sendData.Length, SocketFlags.None);
 
@@ -627,6 +628,7 @@ namespace ASEK_2_Desktop
                 } // End of Socket
                 catch (Exception)
                 {
+                    if (socket1 != null) socket1.Close();
                     MessageBox.Show("Socket Error \n Make sure device is connected and on", "Network Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     socketError = true;
 
@@ -699,7 +701,7 @@ namespace ASEK_2_Desktop
             returnString = socketComm("ROE");
             t_Vout.Text = returnString.Trim();
 
-            if (c_Icc.Checked)
+            if (c_Icc.Checked && !socketError)
             {
                 // Icc takes precedence over ratiometric scaling when both are checked. The
                 // estimate is the difference between the two readings times 100: 5.00 and 4.98
@@ -708,7 +710,7 @@ namespace ASEK_2_Desktop
                 t_Vout.Text = "None";
             }
 
-            else if (c_Scale.Checked)
+            else if (c_Scale.Checked && !socketError)
             {
                 // Vout is normalised to a 5 V supply: Vout 2.45 at Vcc 4.90 shows 2.5, and Vcc is
                 // then shown as the nominal 5.0000.
@@ -841,10 +843,9 @@ namespace ASEK_2_Desktop
                     // Leading separators are stripped so that field 0 is always the keyword, even
                     // on indented lines.
                     sLine = sLine.TrimStart(charSeparators);
-                    // Consecutive separators yield empty fields, so a value must follow its
-                    // keyword after exactly one separator. "RegisterKey=5" splits to
-                    // {"RegisterKey","5"}, while "RegisterKey = 5" leaves field 1 empty.
-                    str_fields = sLine.Split(charSeparators);
+                    // Consecutive separators yield no empty fields, so "RegisterKey=5" and
+                    // "RegisterKey = 5" both split to {"RegisterKey","5"}.
+                    str_fields = sLine.Split(charSeparators, StringSplitOptions.RemoveEmptyEntries);
 
                     if (str_fields.Length > 0)
                     {
@@ -1251,13 +1252,13 @@ namespace ASEK_2_Desktop
             returnString = socketComm("ROE");
             t_Vout.Text = returnString.Trim();
 
-            if (c_Icc.Checked)
+            if (c_Icc.Checked && !socketError)
             {
                 t_Icc.Text = Convert.ToString((Convert.ToDouble(t_Vcc.Text) - Convert.ToDouble(t_Vout.Text)) * 100);
                 t_Vout.Text = "None";
             }
 
-            else if (c_Scale.Checked)
+            else if (c_Scale.Checked && !socketError)
             {
                 t_Vout.Text = Convert.ToString(Convert.ToDouble(t_Vout.Text) * 5 / Convert.ToDouble(t_Vcc.Text));
                 t_Vcc.Text = "5.0000";

@@ -387,20 +387,22 @@ namespace ASEK_02_136X_Programming
             // Convert string to an array
             byte[] sendData = System.Text.Encoding.ASCII.GetBytes(sendMessage);
 
-            // Connect to the device at port 42
-            IPAddress ipAdr = IPAddress.Parse(IPText.Text);
-            IPEndPoint remote_end = new IPEndPoint(ipAdr, port);
-
             // While socketError is set, every command returns an empty string without connecting.
             // Only editing the IP address or pressing About clears it, so after one failure the
             // error dialog is not repeated.
             if (!socketError)
             {
+                System.Net.Sockets.Socket sock = null;
                 try
                 {
+                // Connect to the device at port 42. An address that is not a valid IP fails here,
+                // inside the try, like a failed connection.
+                IPAddress ipAdr = IPAddress.Parse(IPText.Text);
+                IPEndPoint remote_end = new IPEndPoint(ipAdr, port);
+
                 // A new connection is opened and closed for every command, so each send is a
                 // separate exchange.
-                System.Net.Sockets.Socket sock = new System.Net.Sockets.Socket(remote_end.AddressFamily,
+                sock = new System.Net.Sockets.Socket(remote_end.AddressFamily,
                    SocketType.Stream, ProtocolType.Tcp);
                 sock.Connect(remote_end);
                 sock.Send(sendData, sendData.Length, SocketFlags.None);
@@ -419,6 +421,7 @@ namespace ASEK_02_136X_Programming
                 }
                 catch (Exception)
                 {
+                    if (sock != null) sock.Close();
                     MessageBox.Show("Socket Error \n Make sure device is connected and on", 
                                 "Network Error", 
                                 MessageBoxButtons.OK, 
