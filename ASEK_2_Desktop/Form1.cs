@@ -47,7 +47,7 @@ namespace ASEK_2_Desktop
         private System.Windows.Forms.CheckBox c_Icc;
         private System.Windows.Forms.TextBox t_Icc;
         private System.Windows.Forms.Label label10;
-        private System.Windows.Forms.Button button1;
+        private System.Windows.Forms.Button b_dec;
         private System.Windows.Forms.Button b_Lock;
         /// <summary>
         /// Required designer variable.
@@ -129,7 +129,7 @@ namespace ASEK_2_Desktop
             this.s_Dev = new System.Windows.Forms.VScrollBar();
             this.b_New = new System.Windows.Forms.Button();
             this.b_High = new System.Windows.Forms.Button();
-            this.button1 = new System.Windows.Forms.Button();
+            this.b_dec = new System.Windows.Forms.Button();
             this.b_Lock = new System.Windows.Forms.Button();
             this.groupBox1.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.n_Code)).BeginInit();
@@ -516,15 +516,15 @@ namespace ASEK_2_Desktop
             this.b_High.Text = "30V Pulse";
             this.b_High.Click += new System.EventHandler(this.b_High_Click);
             // 
-            // button1
+            // b_dec
             // 
-            this.button1.Location = new System.Drawing.Point(152, 160);
-            this.button1.Name = "button1";
-            this.button1.Size = new System.Drawing.Size(40, 24);
-            this.button1.TabIndex = 36;
-            this.button1.TabStop = false;
-            this.button1.Text = "Dec";
-            this.button1.Click += new System.EventHandler(this.button1_Click_1);
+            this.b_dec.Location = new System.Drawing.Point(152, 160);
+            this.b_dec.Name = "b_dec";
+            this.b_dec.Size = new System.Drawing.Size(40, 24);
+            this.b_dec.TabIndex = 36;
+            this.b_dec.TabStop = false;
+            this.b_dec.Text = "Dec";
+            this.b_dec.Click += new System.EventHandler(this.b_dec_Click);
             // 
             // b_Lock
             // 
@@ -541,7 +541,7 @@ namespace ASEK_2_Desktop
             this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
             this.ClientSize = new System.Drawing.Size(312, 366);
             this.Controls.Add(this.b_Lock);
-            this.Controls.Add(this.button1);
+            this.Controls.Add(this.b_dec);
             this.Controls.Add(this.b_High);
             this.Controls.Add(this.b_New);
             this.Controls.Add(this.s_Dev);
@@ -1285,7 +1285,7 @@ namespace ASEK_2_Desktop
             }
         }
 
-        private void button1_Click_1(object sender, System.EventArgs e)
+        private void b_dec_Click(object sender, System.EventArgs e)
         {
             if (n_Code.Value > n_Code.Minimum)
             {

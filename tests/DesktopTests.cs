@@ -235,10 +235,10 @@ namespace Tests
         [Fact]
         public void DecWritesThePreviousValueAboveTheMinimum()
         {
-            Click("button1");
+            Click("b_dec");
             Assert.Empty(Sent());
             SetValue("n_Code", 5);
-            Click("button1");
+            Click("b_dec");
             Assert.Equal(4, Value("n_Code"));
             Assert.Equal(Join(new[] { "HE" }, PowerOn, new[] { "KN0000000400E" }, Read), Sent());
         }
