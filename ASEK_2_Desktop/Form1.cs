@@ -787,21 +787,21 @@ namespace ASEK_2_Desktop
         /// This fills registers 0 to 19 of one device row with a key equal to the index and the
         /// full mask 4095. Slots 20 to 29 stay null, so s_Reg_ValueChanged ends the list at 20.
         /// </summary>
-        private void Init_regList(int regWrite)
+        private void Init_regList(int cur_Dut)
         {
             Int32 i;
 
             for (i = 0; i < 20; i++)
             {
                 string my_string = String.Format("Key {0}", i);
-                regList.SetValue(my_string, regWrite, i);
+                regList.SetValue(my_string, cur_Dut, i);
 
-                regValList.SetValue(0, regWrite, i, 0); // Temp Max
-                regValList.SetValue(0, regWrite, i, 1); // Temp Min
-                regValList.SetValue(4095, regWrite, i, 2);  // Mask
-                regValList.SetValue(0, regWrite, i, 3); // Cur Value
-                regValList.SetValue(Convert.ToInt16(i), regWrite, i, 4); // Key
-                regValList.SetValue(0, regWrite, i, 5); // Type
+                regValList.SetValue(0, cur_Dut, i, 0); // Temp Max
+                regValList.SetValue(0, cur_Dut, i, 1); // Temp Min
+                regValList.SetValue(4095, cur_Dut, i, 2);  // Mask
+                regValList.SetValue(0, cur_Dut, i, 3); // Cur Value
+                regValList.SetValue(Convert.ToInt16(i), cur_Dut, i, 4); // Key
+                regValList.SetValue(0, cur_Dut, i, 5); // Type
 
             }
         }
