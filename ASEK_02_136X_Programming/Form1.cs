@@ -613,7 +613,6 @@ namespace ASEK_02_136X_Programming
             // Enable Data Line
             b_PowerOn_Click(this, System.EventArgs.Empty);
 
-            // The argument order must match c1 = sensitivity, c2 = Qvo fine, c3 = Qvo coarse.
             fuseBlow(Convert.ToInt16(n_Sense.Value), Convert.ToInt16(n_QvoF.Value), Convert.ToInt16(n_QvoC.Value));
 
 
@@ -632,10 +631,10 @@ namespace ASEK_02_136X_Programming
 
         /// <summary>
         /// Each set bit is blown in its own cycle: power on, write a word holding only that bit,
-        /// high pulse, clock off, power off. For example, c1 = 5 gives two cycles, with "0001" and
-        /// then "0004" in the word.
+        /// high pulse, clock off, power off. For example, sense = 5 gives two cycles, with "0001"
+        /// and then "0004" in the word.
         /// </summary>
-        public void fuseBlow(int c1, int c2, int c3)
+        public void fuseBlow(int sense, int qvoFine, int qvoCoarse)
         {
             int i = 1;
             string op = "";
@@ -646,7 +645,7 @@ namespace ASEK_02_136X_Programming
             // For Sense Line
             for (i = 1; i < 0x101; i <<= 1)
             {
-                if ((i & c1) > 0)
+                if ((i & sense) > 0)
                 {
 
                     // Enable Data Line
@@ -670,7 +669,7 @@ namespace ASEK_02_136X_Programming
             // For Qvo Line
             for (i = 1; i < 0x101; i <<= 1)
             {
-                if ((i & c2) > 0)
+                if ((i & qvoFine) > 0)
                 {
 
                     // Enable Data Line
@@ -692,15 +691,15 @@ namespace ASEK_02_136X_Programming
             }
 
             // Finally do this for Qvo Coarse
-            if (c3 > 0)
+            if (qvoCoarse > 0)
             {
                 // Enable Data Line
                 socketComm("WV1E");
 
                 // Write Looks
                 op = string.Format("KR0000000100000001000000010002000100010000E");
-                // Coarse has a single step (n_QvoC ranges from 0 to 1), so any nonzero c3 writes
-                // this fixed word once.
+                // Coarse has a single step (n_QvoC ranges from 0 to 1), so any nonzero qvoCoarse
+                // writes this fixed word once.
                 socketComm(op);
 
                 // Pulse Clock
